@@ -87,6 +87,7 @@ namespace solvaNex
           case 'd':
             if (!Debug)
             {
+              info = "";
               break;
             }
             info = "; " + Text;
@@ -138,7 +139,7 @@ namespace solvaNex
       }
       Dir.MakePath(InstallDir);
       VersionDir = quavatorVersion.CreateVersion_Dir(InstallDir);
-      VersionFTP = quavatorVersion.CreateVersion_Ftp();
+      VersionFTP = quavatorVersion.CreateVersion_Ftp(AktVersion);
     }
 
     public bool IsInTarget

@@ -111,9 +111,9 @@ namespace solvaNex
                     Value = DateTime.Parse(Datum);
                     }
                 catch {
-                    CultureInfo ci = new CultureInfo("en-EN");
                     try
                         {
+                        CultureInfo ci = new CultureInfo("en-EN");
                         Value = DateTime.Parse(Datum, ci.DateTimeFormat);
                         }
                     catch
