@@ -6,15 +6,14 @@ namespace quavatorTypes
 {
     /// <summary>
     /// FTP-Zugriff ueber FtpWebRequest, immer binaer.
-    /// Ein Name mit "/" am Anfang gilt ab dem Wurzelverzeichnis, jeder andere ab CurrentDirectory.
+    /// Ein Name mit "/" am Anfang gilt ab dem Wurzelverzeichnis, jeder andere ab dem aktuellen Verzeichnis.
     /// </summary>
     public class FTPclient
     {
         public string Hostname { get; private set; }
-        public string Username { get; private set; }
-        public string CurrentDirectory { get; private set; }
-
+        private readonly string _username;
         private readonly string _password;
+        private readonly string _currentDirectory;
 
         public FTPclient(string hostname, string username, string password)
             : this(hostname, username, password, "")
@@ -24,19 +23,19 @@ namespace quavatorTypes
         public FTPclient(string hostname, string username, string password, string currentDirectory)
         {
             Hostname = hostname;
-            Username = username;
+            _username = username;
             _password = password;
-            CurrentDirectory = currentDirectory;
+            _currentDirectory = currentDirectory;
         }
 
         private FtpWebRequest GetRequest(string pfad, string methode)
         {
             if (!pfad.StartsWith("/"))
             {
-                pfad = CurrentDirectory + "/" + pfad;
+                pfad = _currentDirectory + "/" + pfad;
             }
             FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://" + Hostname + "/" + pfad.TrimStart('/'));
-            request.Credentials = new NetworkCredential(Username, _password);
+            request.Credentials = new NetworkCredential(_username, _password);
             request.Method = methode;
             request.UseBinary = true;
             request.KeepAlive = false;
