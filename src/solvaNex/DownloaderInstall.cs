@@ -110,13 +110,13 @@ namespace solvaNex
       }
       if (info?.Length > 0)
       {
+        if (_logger != null)
+        {
+          _logger.AppendLine(info);
+        }
+
         if (_writeLine != null)
         {
-          if (_logger != null)
-          {
-            _logger.AppendLine(info);
-          }
-
           _writeLine(info);
         }
       }
@@ -168,7 +168,7 @@ namespace solvaNex
       }
       catch (Exception exe)
       {
-        DoInfo("! NewVersion: " + exe.Message);
+        DoInfo("NewVersion: " + exe.Message, 'E');
       }
       return "";
     }
@@ -290,7 +290,7 @@ namespace solvaNex
       {
         DoInfo("! Keine Dateien heruntergeladen");
       }
-      else
+      else if (Result > 0)
       {
         DoInfo(string.Format("{0} Dateien heruntergeladen", Result));
         quavatorVersion Neu = quavatorVersion.CreateVersion_Dir(InstallDir);

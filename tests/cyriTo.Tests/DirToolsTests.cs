@@ -47,6 +47,9 @@ namespace cyriTo.Tests
             Assert.False(Directory.Exists(Path.Combine(basis, "A")));
             Assert.True(Dir.RemovePath(Path.Combine(basis, "fehlt")));
             Assert.False(Dir.RenamePath(Path.Combine(basis, "fehlt"), ziel));
+            File.WriteAllText(Path.Combine(ziel, "a.txt"), "a");
+            Assert.True(Dir.DeletePath(ziel));
+            Assert.Empty(Directory.GetFileSystemEntries(ziel));
         }
 
         [Fact]

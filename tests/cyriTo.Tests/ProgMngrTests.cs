@@ -43,6 +43,20 @@ namespace cyriTo.Tests
             Assert.Equal(false, prog["Force"]);
         }
 
+        [Fact]
+        public void Optionen_FlagOhneDefaultExakterNameLeereArgumente()
+        {
+            var prog = new ProgMngr(new[] { "prog.exe", "-Test", "-Testlauf=x" });
+            prog.AddParam("Test", "Flag", 'B');
+            prog.AddParam("Testlauf", "Text", 'S');
+            prog.InfoAction = prog.ErrorAction = z => throw new InvalidOperationException(z);
+
+            Assert.True(prog.GetOptions());
+            Assert.Equal(true, prog["Test"]);
+            Assert.Equal("x", prog["Testlauf"]);
+            Assert.True(new ProgMngr(new string[0]).GetOptions());
+        }
+
         // Stop beendet den Prozess: Hilfe und mehrdeutige Option im gestarteten cyriTo
         private static string CyriTo(string arg, out int exitCode)
         {

@@ -176,8 +176,8 @@ namespace Helper.Utils
                 {
                     try
                     {
-                        MakePath(Ziel);
-                        return true;
+                        Directory.Delete(Ziel, true);
+                        return MakePath(Ziel);
                     }
                     catch
                     {
@@ -476,10 +476,13 @@ namespace Helper.Utils
             if (Result)
             {
                 StreamWriter writer = new StreamWriter(file, Encoding.Default);
-                writer.WriteLine(Inhalt);
-                writer.Close();
-                if (file != null)
+                try
                 {
+                    writer.WriteLine(Inhalt);
+                }
+                finally
+                {
+                    writer.Close();
                     file.Close();
                 }
             }
@@ -506,6 +509,10 @@ namespace Helper.Utils
             catch
             {
                 Result = "";
+            }
+            finally
+            {
+                file?.Close();
             }
             return Result;
         }

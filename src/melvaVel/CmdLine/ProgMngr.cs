@@ -55,8 +55,8 @@ namespace melvaVel.CmdLine
 
 
       public void WriteDebug(string text = "") { InfoAction?.Invoke("; " + text); }
-      public void WriteWarn(string text = "") { InfoAction?.Invoke("* " + text); }
-      public void WriteError(string text = "") { InfoAction?.Invoke("! " + text); }
+      public void WriteWarn(string text = "") { WarnAction?.Invoke("* " + text); }
+      public void WriteError(string text = "") { ErrorAction?.Invoke("! " + text); }
 
 
       /// <summary>
@@ -189,13 +189,15 @@ namespace melvaVel.CmdLine
             }
 
         /// <summary>
-        /// liefert die Namen aller Parameter, die mit key beginnen
+        /// liefert die Namen aller Parameter, die mit key beginnen, bei exaktem Namen nur diesen
         /// </summary>
         List<string> CountRelevant(string key)
             {
             List<string> gefunden = new List<string>();
             foreach (var param in Params)
                 {
+                if (param.Name.ToUpper() == key.ToUpper())
+                    return new List<string> { param.Name };
                 if (param.Name.ToUpper().StartsWith(key.ToUpper()))
                     gefunden.Add(param.Name);
                 }
@@ -212,7 +214,7 @@ namespace melvaVel.CmdLine
         public bool GetOptions()
             {
             // Without arguments no parsing takes place and the call counts as a success.
-            if (cmdArgs==null) return true;
+            if (cmdArgs==null || cmdArgs.Length==0) return true;
 
 
             progName = Path.GetFileNameWithoutExtension(cmdArgs[0]);
@@ -261,9 +263,9 @@ namespace melvaVel.CmdLine
                         switch (param.Typ)
                             {
                             case 'B': // true / false
-                                // Flags toggle their default; with a non-bool default this cast
-                                // throws.
-                                param.AktValue = !(bool)param.Default;
+                                // Flags toggle their default (none counts as false); with a non-bool
+                                // default this cast throws.
+                                param.AktValue = !((bool?)param.Default ?? false);
                                 break;
                             case 'D': // Datum
                                 DateTime? datum = null;
@@ -319,7 +321,7 @@ namespace melvaVel.CmdLine
 
         
         /// <summary>
-        /// Resolves a name only when its prefix is unique; otherwise it returns null.
+        /// Resolves an exact name, or a prefix only when it is unique; otherwise it returns null.
         /// </summary>
         private CmdArg FindParam(string Name)
             {
