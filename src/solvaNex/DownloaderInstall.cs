@@ -242,7 +242,6 @@ namespace solvaNex
               string s = GetVorhanden(item);
               if (s?.Length > 0)
               {
-                bool test = (s == "cyriTo.exe");
                 Result++;
                 Zeile = Result.ToString().PadLeft(2, ' ')
                         + ". " + s;
@@ -322,7 +321,7 @@ namespace solvaNex
 
       List<string> Dateien = quavatorVersion.K_Prog.OrderBy(z => z).ToList();
       DoInfo(string.Format("Anzahl Dateien: {0}", Dateien.Count), 'D');
-      List<string> Home = VersFTP.ListDirectory(@"/");
+      VersFTP.ListDirectory(@"/");
       List<string> Akt = VersFTP.ListDirectory(@"");
       _vorhanden = Akt.Where(z => z != "..").ToList();
       // TESTE Download
@@ -357,8 +356,7 @@ namespace solvaNex
       //--- Dateilaenge ermitteln
       CheckDatei(VersFTP, _vorhanden[5]);
       CheckDatei(VersFTP, _vorhanden[6]);
-      string sx = "x.cs2";
-      CheckDatei(VersFTP, sx);
+      CheckDatei(VersFTP, "x.cs2");
       CheckDatei(VersFTP, _vorhanden[7]);
       CheckDatei(VersFTP, _vorhanden[8]);
 
@@ -379,11 +377,9 @@ namespace solvaNex
       i = 1;
       foreach (string item in Dateien)
       {
-        src = item;
-        src = GetVorhanden(src);
+        src = GetVorhanden(item);
         if (src?.Length > 0)
         {
-          src = src ?? "";
           bool exists = VersFTP.FtpFileExists(src);
           long len = VersFTP.FtpFileSize(src);
           DoInfo(string.Format("{0} {1} {2} ==> {3}", i, exists, src, len), 'D');

@@ -239,7 +239,6 @@ namespace Helper.Utils
             {
                 try
                 {
-                    bool test = Zielpfad.ToUpper().Contains("ARCHIV");
                     if (Directory.Exists(Zielpfad.FullPath()))
                     {
                         return true;
@@ -277,17 +276,15 @@ namespace Helper.Utils
                 {
                     File.Delete(FileName);
                 }
-                catch (Exception ex)
+                catch
                 {
-                    string msg = ex.Message;
                     try
                     {
                         File.SetAttributes(FileName, FileAttributes.Normal);
                         File.Delete(FileName);
                     }
-                    catch (Exception exe)
+                    catch
                     {
-                        msg = exe.Message;
                     }
                 }
                 return (!File.Exists(FileName));
@@ -501,10 +498,6 @@ namespace Helper.Utils
                 StreamReader reader = new StreamReader(file);
                 Result = reader.ReadToEnd();
                 reader.Close();
-                if (file != null)
-                {
-                    file.Close();
-                }
             }
             catch
             {
