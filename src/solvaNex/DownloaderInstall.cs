@@ -173,12 +173,12 @@ namespace solvaNex
       return "";
     }
 
-    public void DeleteDateien(string installDir, string weg = "")
+    public void DeleteDateien(string installDir, string behalten = "")
     {
       string[] Dateien = Directory.GetFiles(installDir, "*.*", SearchOption.AllDirectories);
       foreach (string datei in Dateien)
       {
-        if ((weg.Length > 0) && (datei.FileName().ToUpper() == weg.ToUpper()))
+        if ((behalten.Length > 0) && (datei.FileName().ToUpper() == behalten.ToUpper()))
         {
           continue;
         }

@@ -251,14 +251,14 @@ namespace melvaVel.CmdLine
                         option = arg.Substring(1).TrimAll().ToUpper();
 
 
-                    List<string> koolist = CountRelevant(option);
-                    int count = koolist.Count;
+                    List<string> gefunden = CountRelevant(option);
+                    int count = gefunden.Count;
                     // Unknown options are ignored without any message.
                     if (count == 0) continue;   // Option existien nicht
                     // falls nur ein COmmandoteil gefunden wird, darf er nur den abgekuerzten Text haben
                     if (count==1)
                         {
-                        CmdArg param = FindParam(koolist[0]);
+                        CmdArg param = FindParam(gefunden[0]);
                         if (param==null) continue;
                         switch (param.Typ)
                             {
@@ -289,7 +289,7 @@ namespace melvaVel.CmdLine
                         // An ambiguous abbreviation lists all candidates and ends the process with
                         // code 0.
                         StringBuilder sb = new StringBuilder();
-                        foreach (var item in koolist)
+                        foreach (var item in gefunden)
                             {
                             sb.Append(item+" ");
                             }
